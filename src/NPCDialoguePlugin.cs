@@ -49,10 +49,10 @@ public class NPCDialoguePlugin : BaseUnityPlugin
         }
         // Even slot by uid, plus one for female: uid 7 with count 4 gives 7 % 4 = 3, then 3 / 2 *
         // 2 = 2, so 2 for male and 3 for female.
-        int idRenderData = c.idSkin != 0 || c.source.staticSkin ? c.idSkin : c.uid % count / 2 * 2 + (c.IsMale ? 0 : 1);
+        int index = c.idSkin != 0 || c.source.staticSkin ? c.idSkin : c.uid % count / 2 * 2 + (c.IsMale ? 0 : 1);
         // With an odd count the female offset can overshoot: count 5 with uid % 5 = 4 gives 5,
         // which falls back to 0.
-        return idRenderData >= 0 && idRenderData < count ? idRenderData : 0;
+        return index >= 0 && index < count ? index : 0;
     }
 
     // A missing frame falls back to the render sheet's frame.
